@@ -18,7 +18,7 @@ namespace RSSEmbedServerSide
 
         protected void Page_Load(object sender, EventArgs e)
         {
-            litRSSFeed.Text = FetchRSSFeedAsHTML(new Uri("https://www.w3.org/blog/news/feed"), Server.MapPath("~/xsl/rss-to-html.xsl"));
+            litRSSFeed.Text = FetchRSSFeedAsHTML(new Uri(Environment.GetEnvironmentVariable("RSS_FEED_URL") ?? "https://www.w3.org/blog/news/feed"), Server.MapPath("~/xsl/rss-to-html.xsl"));
         }
 
         protected string FetchRSSFeedAsHTML(Uri url, string xsltFile)
