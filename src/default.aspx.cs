@@ -83,7 +83,7 @@ namespace RSSEmbedServerSide
             catch (Exception x)
             {
                 // Return error.
-                return string.Format("Could not retrieve RSS Feed. Error details:<br/>{0}<br/>{1}", x.Message, x.StackTrace);
+                return string.Format("Could not retrieve RSS Feed. Error details:<br/>{0}", HttpUtility.HtmlEncode(x.Message));
             }
         }
 
@@ -95,7 +95,7 @@ namespace RSSEmbedServerSide
             // The following solution is one possible way to deal with that. It will escape all tags within the <title> and <description> 
             // elements as &lt; and &gt; so that the XmlReader will be happy with it.
             //
-            Regex regex = new Regex("(?<startTag>\\<\\s*(?<tagName>title|description)[^>]*\\>)(?<elementContent>(?!\\<\\!\\[CDATA\\[).*?)(?<endTag>\\<\\s*/\\s*\\k<tagName>[^>]*\\>)", RegexOptions.IgnoreCase);
+            Regex regex = new Regex("(?<startTag>\\<\\s*(?<tagName>title|description)[^>]*\\>)(?<elementContent>(?!\\s*\\<\\!\\[CDATA\\[).*?)(?<endTag>\\<\\s*/\\s*\\k<tagName>[^>]*\\>)", RegexOptions.IgnoreCase | RegexOptions.Singleline);
 
             StringBuilder sb = new StringBuilder(xmlText.Length);
             int pos = 0;

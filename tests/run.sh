@@ -16,11 +16,15 @@ check() { # name, text that the page must (or with !, must not) show
 check "channel title" "<h1>Stand-in News</h1>"
 check "item link and title" '<a href="http://127.0.0.1:8081/first">First item</a>'
 check "bare tag escaped" '<a href="http://127.0.0.1:8081/second">Line&lt;br&gt;break</a>'
+check "tag in two-line description escaped" "description&lt;br&gt;over"
 check "CDATA item" '<a href="http://127.0.0.1:8081/third">Third item</a>'
 check "no CDATA text" ! "CDATA"
 : > "$feed/feed.xml"
 check "empty feed" "RSS Feed is empty."
+echo "<rss><<" > "$feed/feed.xml"
+check "error details encoded" "&lt;"
 rm "$feed/feed.xml"
 check "missing feed" "Could not retrieve RSS Feed."
+check "no stack trace" ! " at System."
 echo "$passed passed, $failed failed"
 [ "$failed" = 0 ]
